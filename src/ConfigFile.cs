@@ -39,6 +39,10 @@ public sealed class ConfigFile : IDisposable
     /// </summary>
     private readonly IDictionary<string, ConfigSectionData> _pConfigs;
     private CFLastError _lastError;
+    /// <summary>
+    /// The error that opening the file met, checked again by Save under StrictParserRulesOnSave.
+    /// </summary>
+    private CFLastError _openError;
     private bool _isFileOpened;
 
     /// <summary>
@@ -50,8 +54,8 @@ public sealed class ConfigFile : IDisposable
     public const string GlobalSectionName = "Global";
 
     /// <summary>
-    /// Defaults to false. It is still false when the constructor runs OpenFile, so setting it
-    /// afterwards does not change whether the file counts as opened.
+    /// Defaults to false. When set, Save throws FileNotOpenedException and writes nothing if
+    /// opening the file met an error that the non-strict rules let pass.
     /// </summary>
     public bool StrictParserRulesOnSave { get; set; }
 
@@ -231,6 +235,7 @@ public sealed class ConfigFile : IDisposable
 
         // Decides whether Add, Delete and Save may run. Any hard error leaves the instance
         // unusable, and those calls throw FileNotOpenedException.
+        _openError = _lastError;
         _isFileOpened = (_lastError == CFLastError.ErrorOk) || IsIgnoreStrictParserRules();
     }
 
@@ -296,9 +301,9 @@ public sealed class ConfigFile : IDisposable
                     }
 
                     // It is a params line.
-                    var pair = config.Split(ConfigSeparator);
-                    // A value that itself contains the separator splits into more than two parts.
-                    // For example, "a=b=c" gives 3 parts, so the whole line is treated as corrupt.
+                    var pair = config.Split(ConfigSeparator, 2);
+                    // Only the first separator splits, so "a=b=c" is key "a" with value "b=c"; a
+                    // line without the separator is treated as corrupt.
                     if (pair.Length != 2)
                     {
                         // It is a corrupt config file!!
@@ -506,7 +511,11 @@ public sealed class ConfigFile : IDisposable
         var props = GetObjectProperties(configValue);
         foreach (var prop in props)
         {
-            AddConfig(configName + "." + prop.Name, $"{prop.Value}", section);
+            // A null member is not stored, and an entry stored earlier under its key is removed.
+            if (prop.Value is null)
+                DeleteConfig(configName + "." + prop.Name, section);
+            else
+                AddConfig(configName + "." + prop.Name, $"{prop.Value}", section);
         }
     }
 
@@ -638,8 +647,8 @@ public sealed class ConfigFile : IDisposable
         var fields = typeof(T).GetFields();
         foreach (var field in fields)
         {
-            // Null member values are stored as-is despite the null-forgiving operator; formatting
-            // them later produces an empty string.
+            // Null member values are kept here despite the null-forgiving operator; AddObjectConfig
+            // skips them.
             result.Add(new ObjectProperty(field.Name, field.GetValue(aObj)!));
         }
         var properties = typeof(T).GetProperties();
@@ -807,9 +816,7 @@ public sealed class ConfigFile : IDisposable
             {
                 foreach (var cfgKey in _pConfigs[sectKey].Configs.Keys)
                 {
-                    result[count].Section = sectKey;
-                    result[count].Name = cfgKey;
-                    result[count].Value = _pConfigs[sectKey].Configs[cfgKey];
+                    result[count] = new ConfigValue(sectKey, cfgKey, _pConfigs[sectKey].Configs[cfgKey]);
                     ++count;
                 }
             }
@@ -822,6 +829,14 @@ public sealed class ConfigFile : IDisposable
     /// <exception cref="FileNotOpenedException">Save</exception>
     public void Save()
     {
+        // The strict rules are usually set after the constructor opened the file, so they are
+        // applied here to the error that opening met.
+        if (StrictParserRulesOnSave && _openError != CFLastError.ErrorOk)
+        {
+            _lastError = _openError;
+            throw GenerateFileNotOpenedException();
+        }
+
         if (!_isFileOpened)
             throw GenerateFileNotOpenedException();
 

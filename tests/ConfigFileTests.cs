@@ -144,6 +144,55 @@ public class ConfigFileTests : TempFolder
     }
 
     [Fact]
+    public void FindsAValueAndListsEveryEntry()
+    {
+        using var c = new ConfigFile(Write("f.ini", "G=1", "[S]", "A=hello world", "B=world"));
+
+        var found = c.GetConfigThatContains("world");
+        var all = c.ToArray();
+
+        Assert.Equal(("S", "A", "hello world"), (found!.Section, found.Name, found.Value));
+        Assert.Null(c.GetConfigThatContains("none"));
+        Assert.Equal(["Global.G=1", "S.A=hello world", "S.B=world"], all.Select(v => $"{v.Section}.{v.Name}={v.Value}"));
+    }
+
+    [Fact]
+    public void ValuesHoldingTheSeparatorReadBack()
+    {
+        var path = PathOf("sep.ini");
+        using (var c = new ConfigFile(path, CFAccessMode.ReadWriteOp))
+            c.AddConfig("Conn", "Server=a;Pwd=b=");
+        var colon = PathOf("colon.ini");
+        using (var c = new ConfigFile(colon, CFAccessMode.ReadWriteOp, ':'))
+            c.AddConfig("Url", "http://h:1/");
+
+        using var read = new ConfigFile(path);
+        Assert.Equal(CFLastError.ErrorOk, read.LastError);
+        Assert.Equal("Server=a;Pwd=b=", read["Conn"]);
+        using var readColon = new ConfigFile(colon, CFAccessMode.ReadWriteOp, ':');
+        Assert.Equal("http://h:1/", readColon["Url"]);
+    }
+
+    [Fact]
+    public void StrictRulesRefuseToRewriteAToleratedFile()
+    {
+        string[] lines = ["[S]", "A=1", "bad line"];
+        var path = Write("strict.ini", lines);
+
+        var strict = new ConfigFile(path, CFAccessMode.ReadWriteOp) { StrictParserRulesOnSave = true };
+        strict.AddConfig("B", "2", "S");
+        var ex = Assert.Throws<FileNotOpenedException>(strict.Save);
+        Assert.Equal(CFLastError.FileCorruptConfigIgnored, ex.LastError);
+        Assert.Equal(lines, File.ReadAllLines(path));
+        Assert.Throws<FileNotOpenedException>(new ConfigFile(Write("e.ini"), CFAccessMode.ReadWriteOp) { StrictParserRulesOnSave = true }.Save);
+
+        using (var lenient = new ConfigFile(path, CFAccessMode.ReadWriteOp))
+            lenient.AddConfig("B", "2", "S");
+        Assert.Equal("2", new ConfigFile(path)["B", "S"]);
+        Assert.Contains("bad line", File.ReadAllLines(path));
+    }
+
+    [Fact]
     public void DetectsALegacyEncoding()
     {
         var text = "Привет, это настройка программы на русском языке для проверки кодировки";

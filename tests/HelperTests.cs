@@ -29,7 +29,7 @@ public class HelperTests : TempFolder
 
         ConfigFileUtils.AddConfig("Name", "S", "v", path);
         ConfigFileUtils.AddConfig("Count", "S", 4, path);
-        ConfigFileUtils.AddObjectConfig("Win", "S", new Win { Width = 9, Title = "w" }, path);
+        ConfigFileUtils.AddObjectConfig("Win", "S", new Win { Width = 9 }, path);
         ConfigFileUtils.AddObjectListConfig("Wins", "S", new[] { new Win { Width = 1 } }, path);
 
         Assert.Equal("v", ConfigFileUtils.GetConfigDef("Name", "S", "d", path));
@@ -49,7 +49,7 @@ public class HelperTests : TempFolder
 
         settings.Name = "ann";
         settings.Volume = 7;
-        settings.Window = new Win { Width = 1024, Title = "t" };
+        settings.Window = new Win { Width = 1024 };
 
         var again = new Settings(settings.ConfigFilePath);
         Assert.Equal("ann", again.Name);

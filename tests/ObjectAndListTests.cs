@@ -23,18 +23,33 @@ public class ObjectAndListTests : TempFolder
     }
 
     [Fact]
+    public void NullMembersAreNotStored()
+    {
+        var path = PathOf("null.ini");
+
+        using (var c = new ConfigFile(path, CFAccessMode.ReadWriteOp))
+        {
+            c.AddObjectConfig("Win", new Win { Width = 1, Title = "old" });
+            c.AddObjectConfig("Win", new Win { Width = 5, Title = null });
+        }
+
+        var win = new ConfigFile(path).GetObjectConfigDef("Win", ConfigFile.GlobalSectionName, new Win { Title = "def" });
+        Assert.Equal((5, "def"), (win.Width, win.Title));
+    }
+
+    [Fact]
     public void StoresAListOfObjectsAsJsonLines()
     {
         var path = PathOf("ol.ini");
 
         using (var c = new ConfigFile(path, CFAccessMode.ReadWriteOp))
-            c.AddObjectListConfig("Wins", new[] { new Win { Width = 1, Title = "a" }, new Win { Width = 2 } }, "UI");
+            c.AddObjectListConfig("Wins", new[] { new Win { Width = 1, Title = "a=b" }, new Win { Width = 2 } }, "UI");
 
         using var read = new ConfigFile(path);
         Assert.StartsWith("{", read["Wins.1", "UI"]);
         var wins = read.GetObjectListConfig<Win>("Wins", "UI").ToList();
         Assert.Equal(new[] { 1, 2 }, wins.Select(w => w.Width));
-        Assert.Equal("a", wins[0].Title);
+        Assert.Equal("a=b", wins[0].Title);
         Assert.Empty(read.GetObjectListConfig<Win>("Wins", "NoSection"));
     }
 
