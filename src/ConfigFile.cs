@@ -530,7 +530,7 @@ public sealed class ConfigFile : IDisposable
                 // Takes the second dot-separated part as the member name, so "Window.Width" maps
                 // to member "Width".
                 var props = value.Configs
-                    .Where(c => c.Key.Contains(configName + "."))
+                    .Where(c => c.Key.StartsWith(configName + ".", StringComparison.Ordinal))
                     .Select(c => new ObjectProperty(c.Key.Split('.')[1], c.Value))
                     .ToList();
                 if (props.Any())
@@ -560,6 +560,10 @@ public sealed class ConfigFile : IDisposable
 
             ++i;
         }
+
+        // Entries past the new last index are removed, so the new list replaces the stored one.
+        while (ContainsConfig($"{configName}.{i}", section))
+            DeleteConfig($"{configName}.{i++}", section);
     }
 
 
@@ -573,8 +577,9 @@ public sealed class ConfigFile : IDisposable
                 // Only values wrapped in braces are treated as JSON objects; other matching keys
                 // are skipped.
                 return value.Configs
-                    .Where(c => c.Key.Contains(configName + ".") && c.Value.StartsWith('{') && c.Value.EndsWith('}'))
-                    .OrderBy(c => c.Key)
+                    .Where(c => c.Key.StartsWith(configName + ".", StringComparison.Ordinal) && c.Value.StartsWith('{') && c.Value.EndsWith('}'))
+                    // Keys share the prefix, so by length and then text is index order.
+                    .OrderBy(c => c.Key.Length).ThenBy(c => c.Key, StringComparer.Ordinal)
                     .Select(c => JsonSerializer.Deserialize<T>(c.Value)!)
                     .ToList();
             }
@@ -598,6 +603,10 @@ public sealed class ConfigFile : IDisposable
             AddConfig($"{configName}.{i}", $"{val}", section);
             i++;
         }
+
+        // Entries past the new last index are removed, so the new list replaces the stored one.
+        while (ContainsConfig($"{configName}.{i}", section))
+            DeleteConfig($"{configName}.{i++}", section);
     }
 
 
@@ -608,8 +617,9 @@ public sealed class ConfigFile : IDisposable
         {
             return _pConfigs.TryGetValue(section, out ConfigSectionData? value)
                 ? value.Configs
-                    .Where(c => c.Key.Contains(configName + "."))
-                    .OrderBy(c => c.Key)
+                    .Where(c => c.Key.StartsWith(configName + ".", StringComparison.Ordinal))
+                    // Keys share the prefix, so by length and then text is index order.
+                    .OrderBy(c => c.Key.Length).ThenBy(c => c.Key, StringComparer.Ordinal)
                     .Select(c =>
                     {
                         try

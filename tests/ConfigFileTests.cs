@@ -90,6 +90,7 @@ public class ConfigFileTests : TempFolder
         using (var w = new ConfigFile(path, CFAccessMode.WriteOp))
         {
             w.AddConfig("X", "1", "S");
+            w.AddListConfig("L", new[] { 1, 2 }, "S");
             w.AddConfig("X", "2", "S");
             Assert.Equal(CFLastError.ConfigExist, w.LastError);
             Assert.Throws<ArgumentNullException>(() => w.AddConfig("", "v"));
@@ -101,6 +102,8 @@ public class ConfigFileTests : TempFolder
         Assert.Equal("1", r["X", "S"]);
         Assert.False(r.ContainsConfig("Old", "S"));
         r.AddConfig("X", "3", "S");
+        Assert.Equal(CFLastError.WrongAccessMode, r.LastError);
+        r.AddListConfig("L", new[] { 3 }, "S");
         Assert.Equal(CFLastError.WrongAccessMode, r.LastError);
         r["X", "S"] = "3";
         Assert.Equal(CFLastError.WrongAccessMode, r.LastError);

@@ -37,6 +37,8 @@ public class HelperTests : TempFolder
         Assert.Equal(4, ConfigFileUtils.GetConfigDef("Count", "S", 0, path));
         Assert.Equal(9, ConfigFileUtils.GetObjectConfigDef("Win", "S", new Win(), path).Width);
         Assert.Equal(1, ConfigFileUtils.GetObjectListConfig<Win>("Wins", "S", path).Single().Width);
+        ConfigFileUtils.AddObjectListConfig("Wins", "S", new Win[0], path);
+        Assert.Empty(ConfigFileUtils.GetObjectListConfig<Win>("Wins", "S", path));
     }
 
     [Fact]
@@ -78,11 +80,16 @@ public class HelperTests : TempFolder
     public void CollectionsAreSavedAndLoaded()
     {
         var path = Write("c.ini", "[Other]", "A=1");
+        var eleven = Enumerable.Range(1, 11).ToList();
         IConfigCollection<int> nums = new ConfigCollection<int>("Nums", "Lists");
-        nums.AddConfigs([1, 2, 3]);
+        nums.AddConfigs(eleven);
+        nums.SaveToFile(path);
+        nums.RemoveConfigs([2, 3]);
         nums.SaveToFile(path);
         var wins = new ObjectConfigCollection<Win>("Wins", "Lists");
-        wins.AddConfig(new Win { Width = 5 });
+        wins.AddConfigs(eleven.Select(i => new Win { Width = i }));
+        wins.SaveToFile(path);
+        wins.RemoveConfigs(wins.Where(w => w.Width is 2 or 3).ToList());
         wins.SaveToFile(path);
 
         var loadedNums = new ConfigCollection<int>("Nums", "Lists");
@@ -90,8 +97,9 @@ public class HelperTests : TempFolder
         var loadedWins = new ObjectConfigCollection<Win>("Wins", "Lists");
         loadedWins.LoadFromFile(path);
 
-        Assert.Equal(new[] { 1, 2, 3 }, loadedNums);
-        Assert.Equal(5, loadedWins.Single().Width);
+        eleven.RemoveAll(i => i is 2 or 3);
+        Assert.Equal(eleven, loadedNums);
+        Assert.Equal(eleven, loadedWins.Select(w => w.Width));
         Assert.Equal("1", new ConfigFile(path)["A", "Other"]);
     }
 }

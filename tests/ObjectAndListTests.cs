@@ -11,7 +11,10 @@ public class ObjectAndListTests : TempFolder
         var path = PathOf("o.ini");
 
         using (var c = new ConfigFile(path, CFAccessMode.ReadWriteOp))
+        {
             c.AddObjectConfig("Win", new Win { Width = 640, Title = "Main", State = Mode.Maximized }, "UI");
+            c.AddObjectConfig("MainWin", new Win { Width = 9, Title = "Other" }, "UI");
+        }
 
         using var read = new ConfigFile(path);
         Assert.Equal("640", read["Win.Width", "UI"]);
@@ -62,6 +65,7 @@ public class ObjectAndListTests : TempFolder
         {
             c.AddListConfig("Nums", new[] { 3, 1, 2 });
             c.AddListConfig("Modes", new[] { Mode.Maximized, Mode.Normal });
+            c.AddListConfig("OldNums", new[] { 7 });
         }
 
         using var read = new ConfigFile(path);
