@@ -657,8 +657,8 @@ public sealed class ConfigFile : IDisposable
         var fields = typeof(T).GetFields();
         foreach (var field in fields)
         {
-            // Null member values are kept here despite the null-forgiving operator; AddObjectConfig
-            // skips them.
+            // Null member values are kept here despite the null-forgiving operator; AddObjectConfig does
+            // not store them.
             result.Add(new ObjectProperty(field.Name, field.GetValue(aObj)!));
         }
         var properties = typeof(T).GetProperties();
