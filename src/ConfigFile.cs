@@ -274,7 +274,7 @@ public sealed class ConfigFile : IDisposable
 
             // Setting a first default section            
             string currentSection = GlobalSectionName;
-            string currentSectionLocalized = "[" + GlobalSectionName + "]"; // название локализованной глобальной секции....
+            string currentSectionLocalized = "[" + GlobalSectionName + "]"; // the header of the current section
 
             foreach (var item in configs)
             {
@@ -292,6 +292,7 @@ public sealed class ConfigFile : IDisposable
                             // Strips the brackets, so "[Display]" becomes section "Display". A
                             // repeated header reuses the existing section instead of resetting it.
                             currentSection = config[1..^1];
+                            currentSectionLocalized = config;
                             
                             // Мы не добавляем новую секцию, если она уже была до этого
                             _pConfigs.TryAdd(currentSection, new ConfigSectionData());
@@ -400,16 +401,16 @@ public sealed class ConfigFile : IDisposable
                 return;
 
             case CFAccessMode.ReadWriteOp:
-                // Overwrites an existing key. CRLF pairs are removed so the value stays on a
+                // Overwrites an existing key. Line breaks are removed so the value stays on a
                 // single line in the file.
-                _pConfigs[section].Configs[configName] = configValue.Replace("\r\n", "");
+                _pConfigs[section].Configs[configName] = configValue.Replace("\r\n", "").Replace("\n", "").Replace("\r", "");
                 return;
 
             case CFAccessMode.WriteOp:
                 {
                     // WriteOp never overwrites: a second add of the same key keeps the first value
                     // and sets ConfigExist.
-                    bool isCreated = _pConfigs[section].Configs.TryAdd(configName, configValue.Replace("\r\n", ""));
+                    bool isCreated = _pConfigs[section].Configs.TryAdd(configName, configValue.Replace("\r\n", "").Replace("\n", "").Replace("\r", ""));
                     if (!isCreated)
                         _lastError = CFLastError.ConfigExist;
                     else
@@ -511,8 +512,9 @@ public sealed class ConfigFile : IDisposable
         var props = GetObjectProperties(configValue);
         foreach (var prop in props)
         {
-            // A null member is not stored, and an entry stored earlier under its key is removed.
-            if (prop.Value is null)
+            // A null or empty member is not stored, and an entry stored earlier under its key is
+            // removed.
+            if (string.IsNullOrEmpty($"{prop.Value}"))
                 DeleteConfig(configName + "." + prop.Name, section);
             else
                 AddConfig(configName + "." + prop.Name, $"{prop.Value}", section);
@@ -527,11 +529,11 @@ public sealed class ConfigFile : IDisposable
         {
             if (_pConfigs.TryGetValue(section, out ConfigSectionData? value))
             {
-                // Takes the second dot-separated part as the member name, so "Window.Width" maps
-                // to member "Width".
+                // Takes what follows the name and its dot as the member name, so "App.Window.Width"
+                // maps to member "Width" of "App.Window".
                 var props = value.Configs
                     .Where(c => c.Key.StartsWith(configName + ".", StringComparison.Ordinal))
-                    .Select(c => new ObjectProperty(c.Key.Split('.')[1], c.Value))
+                    .Select(c => new ObjectProperty(c.Key[(configName.Length + 1)..], c.Value))
                     .ToList();
                 if (props.Any())
                 {

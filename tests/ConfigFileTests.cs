@@ -10,12 +10,13 @@ public class ConfigFileTests : TempFolder
     [Fact]
     public void ReadsSectionsGlobalCommentsAndFirstKey()
     {
-        var path = Write("a.ini", "Top = 1", "# c", "; c", "// c", "", "[S]", " K = v ", "K=second", "no separator");
+        var path = Write("a.ini", "Top = 1", "# c", "; c", "// c", "", "[S]", " K = v ", "K=second", "no separator", "[Global]", "Late=2");
 
         using var c = new ConfigFile(path);
 
         Assert.Equal(CFLastError.FileCorruptConfigIgnored, c.LastError);
         Assert.Equal("1", c["Top", ConfigFile.GlobalSectionName]);
+        Assert.Equal("2", c["Late", ConfigFile.GlobalSectionName]);
         Assert.Equal("v", c["K", "S"]);
         Assert.Equal(CFLastError.ErrorOk, c.LastError);
         Assert.Equal("", c["Missing", "S"]);

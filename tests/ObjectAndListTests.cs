@@ -14,6 +14,7 @@ public class ObjectAndListTests : TempFolder
         {
             c.AddObjectConfig("Win", new Win { Width = 640, Title = "Main", State = Mode.Maximized }, "UI");
             c.AddObjectConfig("MainWin", new Win { Width = 9, Title = "Other" }, "UI");
+            c.AddObjectConfig("UI.Win", new Win { Width = 7 }, "UI");
         }
 
         using var read = new ConfigFile(path);
@@ -23,10 +24,11 @@ public class ObjectAndListTests : TempFolder
         Assert.Equal("Main", win.Title);
         Assert.Equal(Mode.Maximized, win.State);
         Assert.Equal(3, read.GetObjectConfigDef("Other", "UI", new Win { Width = 3 }).Width);
+        Assert.Equal(7, read.GetObjectConfigDef("UI.Win", "UI", new Win()).Width);
     }
 
     [Fact]
-    public void NullMembersAreNotStored()
+    public void NullAndEmptyMembersAreNotStored()
     {
         var path = PathOf("null.ini");
 
@@ -34,10 +36,12 @@ public class ObjectAndListTests : TempFolder
         {
             c.AddObjectConfig("Win", new Win { Width = 1, Title = "old" });
             c.AddObjectConfig("Win", new Win { Width = 5, Title = null });
+            c.AddObjectConfig("Empty", new Win { Width = 5, Title = "" });
         }
 
         var win = new ConfigFile(path).GetObjectConfigDef("Win", ConfigFile.GlobalSectionName, new Win { Title = "def" });
         Assert.Equal((5, "def"), (win.Width, win.Title));
+        Assert.False(new ConfigFile(path).ContainsConfig("Empty.Title"));
     }
 
     [Fact]
