@@ -403,14 +403,14 @@ public sealed class ConfigFile : IDisposable
             case CFAccessMode.ReadWriteOp:
                 // Overwrites an existing key. Line breaks are removed so the value stays on a
                 // single line in the file.
-                _pConfigs[section].Configs[configName] = configValue.Replace("\r\n", "").Replace("\n", "").Replace("\r", "");
+                _pConfigs[section].Configs[configName] = configValue.Replace("\r", "").Replace("\n", "");
                 return;
 
             case CFAccessMode.WriteOp:
                 {
                     // WriteOp never overwrites: a second add of the same key keeps the first value
                     // and sets ConfigExist.
-                    bool isCreated = _pConfigs[section].Configs.TryAdd(configName, configValue.Replace("\r\n", "").Replace("\n", "").Replace("\r", ""));
+                    bool isCreated = _pConfigs[section].Configs.TryAdd(configName, configValue.Replace("\r", "").Replace("\n", ""));
                     if (!isCreated)
                         _lastError = CFLastError.ConfigExist;
                     else
@@ -514,10 +514,11 @@ public sealed class ConfigFile : IDisposable
         {
             // A null or empty member is not stored, and an entry stored earlier under its key is
             // removed.
-            if (string.IsNullOrEmpty($"{prop.Value}"))
+            var text = $"{prop.Value}";
+            if (string.IsNullOrEmpty(text))
                 DeleteConfig(configName + "." + prop.Name, section);
             else
-                AddConfig(configName + "." + prop.Name, $"{prop.Value}", section);
+                AddConfig(configName + "." + prop.Name, text, section);
         }
     }
 
