@@ -274,7 +274,7 @@ public sealed class ConfigFile : IDisposable
 
             // Setting a first default section            
             string currentSection = GlobalSectionName;
-            string currentSectionLocalized = "[" + GlobalSectionName + "]"; // the header of the current section
+            string currentSectionHeader = "[" + GlobalSectionName + "]";
 
             foreach (var item in configs)
             {
@@ -287,12 +287,12 @@ public sealed class ConfigFile : IDisposable
                     {
                         // Making sure that we are not adding a first default section again (or first default section)
                         // Мы не добавляем новую секцию, если ей только-только предшествовала дефолтная секция.
-                        if (config != currentSectionLocalized && config != currentSection)
+                        if (config != currentSectionHeader && config != currentSection)
                         {
                             // Strips the brackets, so "[Display]" becomes section "Display". A
                             // repeated header reuses the existing section instead of resetting it.
                             currentSection = config[1..^1];
-                            currentSectionLocalized = config;
+                            currentSectionHeader = config;
                             
                             // Мы не добавляем новую секцию, если она уже была до этого
                             _pConfigs.TryAdd(currentSection, new ConfigSectionData());
