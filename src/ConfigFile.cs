@@ -117,8 +117,8 @@ public sealed class ConfigFile : IDisposable
 
             // A missing key returns an empty string and sets ConfigNotFound, so check LastError to
             // tell it apart from a stored empty value.
-            if (_pConfigs.TryGetValue(section, out ConfigSectionData? value) && value.Configs.TryGetValue(config, out string? value1))
-                return value1;
+            if (_pConfigs.TryGetValue(section, out ConfigSectionData? sectionData) && sectionData.Configs.TryGetValue(config, out string? configValue))
+                return configValue;
             else
             {
                 _lastError = CFLastError.ConfigNotFound;
@@ -137,9 +137,9 @@ public sealed class ConfigFile : IDisposable
                 return;
             }
 
-            if ((_pConfigs.TryGetValue(section, out ConfigSectionData? value1)) && (value1.Configs.ContainsKey(config)))
+            if ((_pConfigs.TryGetValue(section, out ConfigSectionData? sectionData)) && (sectionData.Configs.ContainsKey(config)))
             {
-                value1.Configs[config] = value;
+                sectionData.Configs[config] = value;
             }
             else
                 _lastError = CFLastError.ConfigNotFound;
@@ -462,13 +462,13 @@ public sealed class ConfigFile : IDisposable
 
     public string GetConfigDef(string configName, string section, string defValue)
     {
-        if (_pConfigs.TryGetValue(section, out ConfigSectionData? value) && value.Configs.TryGetValue(configName, out string? value1))
+        if (_pConfigs.TryGetValue(section, out ConfigSectionData? sectionData) && sectionData.Configs.TryGetValue(configName, out string? configValue))
         {
             // A key present with an empty value is treated like a missing key.
-            if (string.IsNullOrEmpty(value1))
+            if (string.IsNullOrEmpty(configValue))
                 return defValue;
 
-            return value1;
+            return configValue;
         }
 
         return defValue;
@@ -478,9 +478,9 @@ public sealed class ConfigFile : IDisposable
     public T GetConfigDef<T>(string configName, string section, T defValue)
         where T : struct
     {
-        if (_pConfigs.TryGetValue(section, out ConfigSectionData? value) && value.Configs.TryGetValue(configName, out string? value1))
+        if (_pConfigs.TryGetValue(section, out ConfigSectionData? sectionData) && sectionData.Configs.TryGetValue(configName, out string? configValue))
         {
-            if (string.IsNullOrEmpty(value1))
+            if (string.IsNullOrEmpty(configValue))
                 return defValue;
 
             try
@@ -488,9 +488,9 @@ public sealed class ConfigFile : IDisposable
                 // Enum.Parse accepts a member name or its numeric text; any parse failure falls
                 // back to defValue.
                 if (defValue is Enum)
-                    return (T)Enum.Parse(typeof(T), value1);
+                    return (T)Enum.Parse(typeof(T), configValue);
 
-                return (T)Convert.ChangeType(value1, typeof(T));
+                return (T)Convert.ChangeType(configValue, typeof(T));
             }
             catch (Exception)
             {
@@ -528,11 +528,11 @@ public sealed class ConfigFile : IDisposable
     {
         try
         {
-            if (_pConfigs.TryGetValue(section, out ConfigSectionData? value))
+            if (_pConfigs.TryGetValue(section, out ConfigSectionData? sectionData))
             {
                 // Takes what follows the name and its dot as the member name, so "App.Window.Width"
                 // maps to member "Width" of "App.Window".
-                var props = value.Configs
+                var props = sectionData.Configs
                     .Where(c => c.Key.StartsWith(configName + ".", StringComparison.Ordinal))
                     .Select(c => new ObjectProperty(c.Key[(configName.Length + 1)..], c.Value))
                     .ToList();
@@ -575,11 +575,11 @@ public sealed class ConfigFile : IDisposable
     {
         try
         {
-            if (_pConfigs.TryGetValue(section, out ConfigSectionData? value))
+            if (_pConfigs.TryGetValue(section, out ConfigSectionData? sectionData))
             {
                 // Only values wrapped in braces are treated as JSON objects; other matching keys
                 // are skipped.
-                return value.Configs
+                return sectionData.Configs
                     .Where(c => c.Key.StartsWith(configName + ".", StringComparison.Ordinal) && c.Value.StartsWith('{') && c.Value.EndsWith('}'))
                     // Keys share the prefix, so by length and then text is index order.
                     .OrderBy(c => c.Key.Length).ThenBy(c => c.Key, StringComparer.Ordinal)
@@ -618,8 +618,8 @@ public sealed class ConfigFile : IDisposable
     {
         try
         {
-            return _pConfigs.TryGetValue(section, out ConfigSectionData? value)
-                ? value.Configs
+            return _pConfigs.TryGetValue(section, out ConfigSectionData? sectionData)
+                ? sectionData.Configs
                     .Where(c => c.Key.StartsWith(configName + ".", StringComparison.Ordinal))
                     // Keys share the prefix, so by length and then text is index order.
                     .OrderBy(c => c.Key.Length).ThenBy(c => c.Key, StringComparer.Ordinal)
@@ -754,9 +754,9 @@ public sealed class ConfigFile : IDisposable
                 {
                     // A missing section leaves LastError as ErrorOk, and removing an absent key is
                     // not reported either.
-                    if (_pConfigs.TryGetValue(section, out ConfigSectionData? value))
+                    if (_pConfigs.TryGetValue(section, out ConfigSectionData? sectionData))
                     {
-                        value.Configs.Remove(configName);
+                        sectionData.Configs.Remove(configName);
                         return;
                     }
                 }
