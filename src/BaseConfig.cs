@@ -28,10 +28,7 @@ namespace Jalvavik.Core.Configuration
             {
                 try
                 {
-                    // The default is replaced only when the read succeeds, so an exception leaves
-                    // the caller's value untouched for the return below.
-                    defValue = ConfigFileUtils.GetConfigDef(configName, section, defValue, ConfigFilePath);
-                    return defValue;
+                    return ConfigFileUtils.GetConfigDef(configName, section, defValue, ConfigFilePath);
                 }
                 catch (Exception ex)
                 {
@@ -71,8 +68,7 @@ namespace Jalvavik.Core.Configuration
             {
                 try
                 {
-                    defValue = ConfigFileUtils.GetConfigDef(configName, section, defValue, ConfigFilePath);
-                    return defValue;
+                    return ConfigFileUtils.GetConfigDef(configName, section, defValue, ConfigFilePath);
                 }
                 catch (Exception ex)
                 {
@@ -107,8 +103,7 @@ namespace Jalvavik.Core.Configuration
             {
                 try
                 {
-                    defValue = ConfigFileUtils.GetObjectConfigDef(configName, section, defValue, ConfigFilePath);
-                    return defValue;
+                    return ConfigFileUtils.GetObjectConfigDef(configName, section, defValue, ConfigFilePath);
                 }
                 catch (Exception ex)
                 {

@@ -178,8 +178,7 @@ public sealed class ConfigFile : IDisposable
     {
         if (File.Exists(fileName))
         {
-            var result = CharsetDetector.DetectFromFile(fileName);
-            return result;
+            return CharsetDetector.DetectFromFile(fileName);
         }
 
         return null;
